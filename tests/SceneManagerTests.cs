@@ -62,9 +62,7 @@ public class SceneManagerTests : EngineTest
 	[Fact]
 	public void SceneBackReturnsDropsBothEntriesAndRefusesAtMainOrEmpty()
 	{
-		SceneManager.Instance.sceneOperation.scene = Scene.None;
 		Assert.Null(SceneManager.SceneBack(Effect.None, true));
-		SceneManager.Instance.sceneOperation.scene = Scene.Main;
 
 		ChangeTo(Scene.Title);
 		ChangeTo(Scene.EndlessMain);
