@@ -80,6 +80,11 @@ public class SceneManagerTests : EngineTest
 		bool finished = false;
 		SceneManager.SceneChange(Scene.Title, Effect.FadeIn, operation => finished = true, false);
 		Assert.True(MainScene.RunUntil(() => finished));
+		for (int frame = 0; frame < 60; frame++)
+		{
+			Engine.Frame(MainScene.FrameTime);
+			Assert.True(fade.sprite.alpha > 0.9f);
+		}
 		Assert.True(fade.parent.activeSelf);
 
 		SceneManager.FadeOut();

@@ -126,6 +126,7 @@ namespace ObveZa.Scene.Main
 							if (sceneOperation.effect == Effect.FadeIn)
 							{
 								this.mode = Mode.Init;
+								sceneOperation.effect = Effect.None;
 								return true;
 							}
                             else if (sceneOperation.effect == Effect.FadeInOut)
