@@ -1,4 +1,4 @@
-// The start: plays the engine's and the Main scene's part, then makes the calls that other game scripts make.
+// Example: plays the engine's and the Main scene's part, then makes the calls that other game scripts make.
 // dotnet run --project example -- URL DEVICE_ID COUNTRY STEP...   (STEP: Scene[:Effect], back[:Effect] or fadeout)
 using System;
 using System.Linq;
